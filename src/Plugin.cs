@@ -184,7 +184,7 @@ namespace HitSwap
                     cDirection = mirrorVals[noteD.cutDirection];
                     break;
                 case SwapMode.Random:
-                    cDirection = (NoteCutDirection)randomNotes.Next(7);
+                    cDirection = (NoteCutDirection)randomNotes.Next(8);
                     break;
                 case SwapMode.Down:
                     cDirection = NoteCutDirection.Down;
