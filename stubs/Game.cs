@@ -17,7 +17,7 @@ public enum NoteType { NoteA, NoteB, GhostNote, Bomb }
 
 public enum NoteCutDirection { Up, Down, Left, Right, UpLeft, UpRight, DownLeft, DownRight, Any }
 
-public enum NoteLineLayer { Base, Upper, Top }
+public enum NoteLineLayer { Base, Upper }
 
 public class NoteData
 {
