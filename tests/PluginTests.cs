@@ -176,12 +176,9 @@ public class PluginTests
     {
         Start();
         Play(SwapMode.Mirror);
-        var given = new NoteData(5, Time.timeSinceLevelLoad, 2, NoteLineLayer.Upper, NoteLineLayer.Base, NoteType.NoteB, Up, 0f, 0f);
-        spawner.NoteSpawnCallback(given);
-        var swapped = Assert.Single(Object.FindObjectsOfType<NoteController>()).noteData;
-        Assert.Equal((5, given.time, 2, NoteLineLayer.Upper, NoteLineLayer.Base, NoteType.NoteB, Down),
+        var swapped = Spawn(NoteType.NoteB, Up);
+        Assert.Equal((5, Time.timeSinceLevelLoad, 2, NoteLineLayer.Upper, NoteLineLayer.Base, NoteType.NoteB, Down),
             (swapped.id, swapped.time, swapped.lineIndex, swapped.noteLineLayer, swapped.startNoteLineLayer, swapped.noteType, swapped.cutDirection));
-        Object.Destroy(Object.FindObjectOfType<NoteController>());
         var mirror = new[] { Down, Up, Right, Left, DownRight, DownLeft, UpRight, UpLeft };
         for (var d = Up; d <= DownRight; d++) Assert.Equal(mirror[(int)d], Spawn(NoteType.NoteA, d).cutDirection);
 
