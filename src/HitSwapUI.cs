@@ -46,7 +46,7 @@ namespace HitSwap
 
         internal void ChangeModeText(string text)
         {
-            modeText.SetText(text);
+            if (modeText != null) modeText.SetText(text);
         }
 
         internal void CreateModeText(string mode)

@@ -151,9 +151,9 @@ namespace HitSwap
             // and the spawner and setup are searched for on the following frames.
             if (level != 0 && level != 1 && level != 2)
             {
+                ModPrefs.SetString("HitSwap", "SwapMode", Enum.GetName(typeof(SwapMode), mode));
                 if (mode != 0)
                 {
-                    ModPrefs.SetString("HitSwap", "SwapMode", Enum.GetName(typeof(SwapMode), mode));
                     EnableNoFail();
                 }
 
@@ -330,7 +330,7 @@ namespace HitSwap
                     mode++;
                     if (mode > SwapMode.Directionless) mode = SwapMode.None;
                 }
-                ui.ChangeModeText(mode.ToString());
+                if (ui != null) ui.ChangeModeText(mode.ToString());
                 Log(mode.ToString());
             }
             #endregion

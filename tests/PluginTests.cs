@@ -127,7 +127,13 @@ public class PluginTests
     [Fact]
     public void NKeysStepTheModeAndWrapBothWays()
     {
-        Start();
+        plugin.OnApplicationStart();
+        Load(1);
+        Frame(KeyCode.RightShift, KeyCode.N);
+        plugin.OnLevelWasInitialized(2);
+        Frame(KeyCode.N);
+        Load(2);
+        Assert.Equal("None", Label);
         var seen = new List<string>();
         for (int i = 0; i < 13; i++)
         {
@@ -165,7 +171,7 @@ public class PluginTests
         Start();
         Load(3);
         Assert.False(Options.noEnergy);
-        Assert.Equal("", ModPrefs.GetString("HitSwap", "SwapMode", ""));
+        Assert.Equal("None", ModPrefs.GetString("HitSwap", "SwapMode", ""));
         Play(SwapMode.Mirror);
         Assert.True(Options.noEnergy);
         Assert.Equal("Mirror", ModPrefs.GetString("HitSwap", "SwapMode", ""));
