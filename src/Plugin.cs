@@ -152,7 +152,7 @@ namespace HitSwap
             if (level != 0 && level != 1 && level != 2)
             {
                 ModPrefs.SetString("HitSwap", "SwapMode", Enum.GetName(typeof(SwapMode), mode));
-                if (mode != 0)
+                if (mode != SwapMode.None)
                 {
                     EnableNoFail();
                 }
@@ -173,7 +173,7 @@ namespace HitSwap
             // event, so they are skipped here. Without this check every respawn would be swapped
             // and respawned again. Ghost notes, bombs, Any notes (unless swapAnyNotes is on), mode
             // None, no-arrows gameplay and a disabled plugin also pass through unchanged.
-            if (oldData.Find(x => x == note.noteData) != null || note.noteData.noteType == NoteType.GhostNote || note.noteData.noteType == NoteType.Bomb || note.noteData.cutDirection == NoteCutDirection.Any && !swapAnyNotes || mode == 0 || gameMode == GameplayMode.SoloNoArrows || doNothing) return;
+            if (oldData.Find(x => x == note.noteData) != null || note.noteData.noteType == NoteType.GhostNote || note.noteData.noteType == NoteType.Bomb || note.noteData.cutDirection == NoteCutDirection.Any && !swapAnyNotes || mode == SwapMode.None || gameMode == GameplayMode.SoloNoArrows || doNothing) return;
 
             NoteData noteD = note.noteData;
             NoteCutDirection cDirection;
@@ -323,7 +323,7 @@ namespace HitSwap
                     // Shift+N steps back through the modes and wraps from None to Directionless.
                     // Plain N steps forward and wraps from Directionless to None.
                     mode--;
-                    if (mode < 0) mode = SwapMode.Directionless;
+                    if (mode < SwapMode.None) mode = SwapMode.Directionless;
                 }
                 else
                 {
@@ -336,7 +336,7 @@ namespace HitSwap
             #endregion
 
             // no fail
-            if (mode != 0) EnableNoFail();
+            if (mode != SwapMode.None) EnableNoFail();
         }
 
         private void EnableNoFail()
